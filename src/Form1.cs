@@ -50,7 +50,7 @@ namespace SideBySide3D
             
             if(cmdLineArgs.Length>1)
             {
-                infile_l = cmdLineArgs[1];
+                infile_l = Path.GetFullPath(cmdLineArgs[1]);
                 get_image_l();
             }
         }
@@ -589,7 +589,7 @@ namespace SideBySide3D
         // dragging enter
         private void pictureBox_l_DragEnter(object sender, DragEventArgs e)
         {
-            if (e.Data.GetDataPresent(DataFormats.FileDrop))
+            if (e.Data.GetDataPresent(DataFormats.FileDrop) && imageExtension(Path.GetExtension(((string[])e.Data.GetData(DataFormats.FileDrop))[0])))
             {
                 e.Effect = DragDropEffects.Copy;
             }
@@ -601,7 +601,7 @@ namespace SideBySide3D
 
         private void pictureBox_r_DragEnter(object sender, DragEventArgs e)
         {
-            if (e.Data.GetDataPresent(DataFormats.FileDrop))
+            if (e.Data.GetDataPresent(DataFormats.FileDrop) && imageExtension(Path.GetExtension(((string[])e.Data.GetData(DataFormats.FileDrop))[0])))
             {
                 e.Effect = DragDropEffects.Copy;
             }

@@ -297,8 +297,8 @@ private bool moved;
 					outgraph_r.Dispose();
 					outgraph_l.Dispose();
 
-					pictureBox2_r.Image = outimage_r;
-					pictureBox2_l.Image = outimage_l;
+					pictureBox2_l.Image = outimage_r;
+					pictureBox2_r.Image = outimage_l;
 				}
 				else
 				{
@@ -313,8 +313,8 @@ private bool moved;
 					outgraph_r.Dispose();
 					outgraph_l.Dispose();
 
-					pictureBox2_r.Image = outimage_r;
-					pictureBox2_l.Image = outimage_l;
+					pictureBox2_l.Image = outimage_r;
+					pictureBox2_r.Image = outimage_l;
 				}
 			}
 		}
