@@ -15,7 +15,7 @@ namespace SideBySide3D.Tests
         public void start_without_picture_shows_empty_window_and_esc_ends_it()
         {
             string[] lines = start(folder(), "").Split('\n');
-            Assert.Equal("SideBySide3D viewer|{Width=16, Height=16}|none|none|False", lines[0]);
+            Assert.Equal("SideBySide3D viewer|{Width=32, Height=32}|none|none|False", lines[0]);
             Assert.Equal("none|none|False", lines[1]);
         }
 
@@ -24,10 +24,10 @@ namespace SideBySide3D.Tests
         {
             string dir = folder();
             string[] lines = start(dir, "a_l.jpg").Split('\n');
-            Assert.Equal("SideBySide3D viewer|{Width=16, Height=16}|Red|Blue|True", lines[0]);
+            Assert.Equal("SideBySide3D viewer|{Width=32, Height=32}|Red|Blue|True", lines[0]);
             // the next set of the folder, b.mpo
             Assert.Equal("Yellow|Cyan|True", lines[1]);
-            Assert.StartsWith("SideBySide3D viewer|{Width=16, Height=16}|White|none|False", start(dir, "x_l.jpg"));
+            Assert.StartsWith("SideBySide3D viewer|{Width=32, Height=32}|White|none|False", start(dir, "x_l.jpg"));
         }
 
         [Fact]
