@@ -12,13 +12,6 @@ namespace SideBySide3D.Tests
     {
         const string view = "SideBySide3D View";
 
-        static Form1 loaded(string file)
-        {
-            Form1 f = main_window();
-            drop(box(f, "pictureBox_l"), file);
-            return f;
-        }
-
         static void click_view(Form1 f)
         {
             ((Button)f.Controls["button_view"]).PerformClick();

@@ -112,6 +112,14 @@ namespace SideBySide3D.Tests
             return f;
         }
 
+        // The main window with file dropped on its left thumbnail.
+        public static Form1 loaded(string file)
+        {
+            Form1 f = main_window();
+            drop(box(f, "pictureBox_l"), file);
+            return f;
+        }
+
         // Runs open, which shows the modal window titled title; check gets that window once it is
         // up, and the window is closed after it unless check has closed it.
         public static void with_dialog(string title, Action open, Action<Form> check)

@@ -63,8 +63,7 @@ namespace SideBySide3D.Tests
         public void right_picture_by_hand_and_stereo_file_given_to_the_right()
         {
             string dir = folder();
-            Form1 f = main_window();
-            drop(box(f, "pictureBox_l"), Path.Combine(dir, "x_l.jpg"));
+            Form1 f = loaded(Path.Combine(dir, "x_l.jpg"));
             Assert.Equal("White|none|False", state(f));
             drop(box(f, "pictureBox_r"), Path.Combine(dir, "a_r.jpg"));
             Assert.Equal("White|Blue|True", state(f));
@@ -76,8 +75,7 @@ namespace SideBySide3D.Tests
         public void mpo_gives_both_views_and_one_picture_mpo_gives_error_box()
         {
             string dir = folder();
-            Form1 f = main_window();
-            drop(box(f, "pictureBox_l"), Path.Combine(dir, "b.mpo"));
+            Form1 f = loaded(Path.Combine(dir, "b.mpo"));
             Assert.Equal("Yellow|Cyan|True", state(f));
 
             string bad = Directory.CreateDirectory(Path.Combine(dir, "bad")).FullName;
@@ -88,8 +86,7 @@ namespace SideBySide3D.Tests
         [Fact]
         public void jps_halves_are_the_two_views()
         {
-            Form1 f = main_window();
-            drop(box(f, "pictureBox_l"), Path.Combine(folder(), "c.jps"));
+            Form1 f = loaded(Path.Combine(folder(), "c.jps"));
             Assert.Equal("Magenta|Lime|True", state(f));
             Assert.Equal(new Size(200, 100), box(f, "pictureBox_l").Image.Size);
             Assert.Equal(new Size(200, 100), box(f, "pictureBox_r").Image.Size);
@@ -98,8 +95,7 @@ namespace SideBySide3D.Tests
         [Fact]
         public void paging_keys_step_through_sorted_sets_and_wrap()
         {
-            Form1 f = main_window();
-            drop(box(f, "pictureBox_l"), Path.Combine(folder(), "a_l.jpg"));
+            Form1 f = loaded(Path.Combine(folder(), "a_l.jpg"));
             var steps = new[] { Keys.PageUp, Keys.PageDown, Keys.End, Keys.Home, Keys.PageDown };
             var seen = steps.Select(k => { raise(f, "OnKeyDown", new KeyEventArgs(k)); return state(f); });
             Assert.Equal(new[] { "Magenta|Lime|True", "Red|Blue|True", "Magenta|Lime|True", "Red|Blue|True", "Yellow|Cyan|True" }, seen.ToArray());
@@ -108,8 +104,7 @@ namespace SideBySide3D.Tests
         [Fact]
         public void help_box_shows_text_and_gives_focus_back_to_view()
         {
-            Form1 f = main_window();
-            drop(box(f, "pictureBox_l"), Path.Combine(folder(), "a_l.jpg"));
+            Form1 f = loaded(Path.Combine(folder(), "a_l.jpg"));
             with_dialog("Help and about for SideBySide3D", () => ((Button)f.Controls["help"]).PerformClick(), d =>
             {
                 Assert.Contains("Page Up/Down => previous/next stereo pair", d.Controls.OfType<Label>().Single().Text);
