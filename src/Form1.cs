@@ -92,7 +92,7 @@ namespace SideBySide3D
                 pictureBox_l.Image = myImage_l;
 
                 // JFIF first index
-                for (index = 4; index < bytes.Length - 4; index += 4)
+                for (index = 4; index < bytes.Length - 4; index++)
                 {
                     if (bytes[index] == 255 && bytes[index + 1] == 216 && bytes[index + 2] == 255 && bytes[index + 3] == 225)
                     {
@@ -145,6 +145,7 @@ namespace SideBySide3D
                     gfx_r.DrawImage(tmpImage, -tmpImage.Width / 2, 0, tmpImage.Width, tmpImage.Height);
                     gfx_l.Dispose();
                     gfx_r.Dispose();
+                    tmpImage.Dispose();
                     pictureBox_l.Image = myImage_l;
                     pictureBox_r.Image = myImage_r;
                     infile_r = "";
@@ -176,6 +177,7 @@ namespace SideBySide3D
                         if (File.Exists(tmpString))
                         {
                             infile_r = tmpString;
+                            tmpImage.Dispose();
                             tmpImage = Image.FromFile(infile_r);
                             myImage_r = new Bitmap(tmpImage);
                             pictureBox_r.Image = myImage_r;
@@ -231,18 +233,18 @@ namespace SideBySide3D
                         }
                     }
                 }
-                // Stays 0 when the loaded file is not in the list, such as a right file or one
-                // with no partner.
-                current_dir_entry = 0;
+            }
+            // Stays 0 when the loaded file is not in the list, such as a right file or one
+            // with no partner.
+            current_dir_entry = 0;
 
-                // find current eintry in directory
-                for (int i = 0; i < directory.Count; i++)
+            // find current eintry in directory
+            for (int i = 0; i < directory.Count; i++)
+            {
+                if (infile_l.Equals(directory[i]))
                 {
-                    if (infile_l.Equals(directory[i]))
-                    {
-                        current_dir_entry = i;
-                        break;
-                    }
+                    current_dir_entry = i;
+                    break;
                 }
             }
 
@@ -503,8 +505,8 @@ namespace SideBySide3D
 
         private void previous_file()
         {
-            // A value of -1 or 0 wraps to the last entry, so stepping back before any list is
-            // built still lands on an entry.
+            // A value of -1 or 0 wraps to the last entry; the keys step only when the list holds
+            // an entry.
             if (current_dir_entry <= 0)
             {
                 current_dir_entry = directory.Count - 1;
@@ -651,8 +653,8 @@ namespace SideBySide3D
                 case System.Windows.Forms.Keys.Next:               // page down
                     e.Handled = true;
                     // Stepping needs a left file loaded first; that file's folder scan fills the
-                    // directory list.
-                    if (infile_l != null && infile_l.Length>1)
+                    // directory list, which may hold no stereo set at all.
+                    if (infile_l != null && infile_l.Length>1 && directory.Count > 0)
                     {
                         next_file();
                     }
@@ -660,14 +662,14 @@ namespace SideBySide3D
 
                 case System.Windows.Forms.Keys.Prior:             // page up
                     e.Handled = true;
-                    if (infile_l != null && infile_l.Length>1)
+                    if (infile_l != null && infile_l.Length>1 && directory.Count > 0)
                     {
                         previous_file();
                     }
                     break;
                 case System.Windows.Forms.Keys.Home:             // home
 	                e.Handled = true;
-	                if (infile_l != null && infile_l.Length>1)
+	                if (infile_l != null && infile_l.Length>1 && directory.Count > 0)
                     {
                         first_file();
 	                }
@@ -675,7 +677,7 @@ namespace SideBySide3D
 
                 case System.Windows.Forms.Keys.End:             // end
                     e.Handled = true;
-	                if (infile_l != null && infile_l.Length>1)
+	                if (infile_l != null && infile_l.Length>1 && directory.Count > 0)
                     {
                         last_file();
 	                }
@@ -723,6 +725,7 @@ namespace SideBySide3D
             form.AcceptButton = buttonOk;
 
             DialogResult dialogResult = form.ShowDialog();
+            form.Dispose();
             return dialogResult;
         }
     }

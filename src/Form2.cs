@@ -22,6 +22,7 @@ namespace SideBySide3D {
 
 private bool flipped;
 private bool moved;
+private bool own_images;
 
 		protected override void Dispose(bool disposing) {
 			if (disposing && (components != null)) {
@@ -115,8 +116,8 @@ private bool moved;
 					pictureBox2_r.Left = tmp2;
 					break;
 
-				case 'X':
-				case 'x':
+				case 'X' when directory.Count > 0:
+				case 'x' when directory.Count > 0:
 					e.Handled = true;
 					crosseyed = !crosseyed;
 					display(directory[current_dir_entry]);
@@ -146,8 +147,8 @@ private bool moved;
 				inimage_l.Dispose();
 				int tl;
 				// Scanning starts at 4 so the first image's own start marker at offset 0 is not
-				// matched, and only offsets that are multiples of 4 are checked.
-				for (tl = 4; tl < bytes.Length - 4; tl += 4)
+				// matched.
+				for (tl = 4; tl < bytes.Length - 4; tl++)
 				{
 					if (bytes[tl] == 0xff && bytes[tl + 1] == 0xD8 && bytes[tl + 2] == 0xff && bytes[tl + 3] == 0xE1)
 					{
@@ -191,6 +192,7 @@ private bool moved;
 				tmp_g2.DrawImage(inimage_l, -inimage_l.Width/2, 0, inimage_l.Width, inimage_l.Height);
 				tmp_g1.Dispose();
 				tmp_g2.Dispose();
+				inimage_l.Dispose();
 				
 			}
 			else {
@@ -211,10 +213,17 @@ private bool moved;
 				recomp += infile_l.Substring(li + 1);
 
 				string infile_r = recomp;
+				inimage_l.Dispose();
 				inimage_l = Image.FromFile(infile_r);
 				image_mpo = new Bitmap(inimage_l);
 				inimage_l.Dispose();
 			}
+
+			// What an earlier display made is released once the new images are shown; the first
+			// images come from Form1, which releases its own.
+			Image shown_l = own_images ? pictureBox2_l.Image : null;
+			Image shown_r = own_images ? pictureBox2_r.Image : null;
+			own_images = true;
 
 			// A new image always starts unswapped, so the swap is undone here and the flag
 			// cleared.
@@ -260,6 +269,8 @@ private bool moved;
 					}
 					outgraph_r.Dispose();
 					outgraph_l.Dispose();
+					inimage_r.Dispose();
+					image_mpo.Dispose();
 
 					pictureBox2_r.Image = outimage_r;
 					pictureBox2_l.Image = outimage_l;
@@ -296,6 +307,8 @@ private bool moved;
 					}
 					outgraph_r.Dispose();
 					outgraph_l.Dispose();
+					inimage_r.Dispose();
+					image_mpo.Dispose();
 
 					pictureBox2_l.Image = outimage_r;
 					pictureBox2_r.Image = outimage_l;
@@ -312,10 +325,16 @@ private bool moved;
 					outgraph_l.DrawImage(image_mpo, 0, 0, image_mpo.Width, 2 * image_mpo.Height);
 					outgraph_r.Dispose();
 					outgraph_l.Dispose();
+					inimage_r.Dispose();
+					image_mpo.Dispose();
 
 					pictureBox2_l.Image = outimage_r;
 					pictureBox2_r.Image = outimage_l;
 				}
+			}
+			if (shown_l != null) {
+				shown_l.Dispose();
+				shown_r.Dispose();
 			}
 		}
 
@@ -422,7 +441,7 @@ private bool moved;
 					pictureBox2_r.Refresh();
 					break;
 
-				case Keys.PageDown:						
+				case Keys.PageDown when directory.Count > 0:						
 					e.Handled = true;
 					if (current_dir_entry == directory.Count - 1)
 					{
@@ -435,7 +454,7 @@ private bool moved;
 					display(directory[current_dir_entry]);						
 					break;
 
-				case Keys.PageUp:						
+				case Keys.PageUp when directory.Count > 0:						
 					e.Handled = true;
 					if (current_dir_entry == 0)
 					{
@@ -448,13 +467,13 @@ private bool moved;
 					display(directory[current_dir_entry]);						
 					break;
 
-				case Keys.Home:
+				case Keys.Home when directory.Count > 0:
 					e.Handled = true;
 					current_dir_entry = 0;					
 					display(directory[current_dir_entry]);
 					break;
 
-				case Keys.End:
+				case Keys.End when directory.Count > 0:
 					e.Handled = true;
 					current_dir_entry = directory.Count - 1;
 					display(directory[current_dir_entry]);

@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
@@ -35,25 +36,44 @@ namespace SideBySide3D.Tests
         public void x_shows_cross_eyed_view_at_one_to_one()
         {
             Form1 f = loaded(Path.Combine(folder(), "a_l.jpg"));
-            with_dialog(view, () => raise(f, "OnKeyPress", new KeyPressEventArgs('x')), d => Assert.Equal("Blue 200x100|Red 200x100", halves(d)));
+            with_dialog(view, () => raise(f, "OnKeyPress", new KeyPressEventArgs('x')), d =>
+            {
+                Assert.Equal("Blue 200x100|Red 200x100", halves(d));
+                raise(d, "OnKeyDown", new KeyEventArgs(Keys.PageDown));
+            });
+            // the main window's pictures, shown first, stay the main window's
+            Assert.Equal("Red|Blue|True", state(f));
         }
 
         [Fact]
         public void stepping_in_side_by_side_keeps_left_view_in_left_half()
         {
-            Form1 f = loaded(Path.Combine(folder(), "a_l.jpg"));
+            string dir = folder();
+            Form1 f = loaded(Path.Combine(dir, "a_l.jpg"));
             with_dialog(view, () => click_view(f), d =>
             {
                 raise(d, "OnKeyDown", new KeyEventArgs(Keys.PageDown));
                 Assert.Equal("Yellow 200x200|Cyan 200x200", halves(d));
+                Image made = ((Form2)d).pictureBox2_l.Image;
                 raise(d, "OnKeyDown", new KeyEventArgs(Keys.End));
                 Assert.Equal("Magenta 200x200|Lime 200x200", halves(d));
+                // what the step before showed is released
+                Assert.Throws<ArgumentException>(() => made.Width);
                 raise(d, "OnKeyDown", new KeyEventArgs(Keys.PageDown));
                 Assert.Equal("Red 200x200|Blue 200x200", halves(d));
                 raise(d, "OnKeyDown", new KeyEventArgs(Keys.PageUp));
                 Assert.Equal("Magenta 200x200|Lime 200x200", halves(d));
                 raise(d, "OnKeyDown", new KeyEventArgs(Keys.Home));
                 Assert.Equal("Red 200x200|Blue 200x200", halves(d));
+            });
+            // a folder with no set: the paging keys and x step nowhere
+            Form1 g = loaded(Path.Combine(dir, "lone", "x_l.jpg"));
+            drop(box(g, "pictureBox_r"), Path.Combine(dir, "a_r.jpg"));
+            with_dialog(view, () => click_view(g), d =>
+            {
+                foreach (Keys k in new[] { Keys.PageDown, Keys.PageUp, Keys.Home, Keys.End }) { raise(d, "OnKeyDown", new KeyEventArgs(k)); }
+                raise(d, "OnKeyPress", new KeyPressEventArgs('x'));
+                Assert.Equal("White 200x200|Blue 200x200", halves(d));
             });
         }
 

@@ -146,11 +146,13 @@ namespace SideBySide3D.Tests
 
         // A folder with the three kinds of stereo set, each in its own colours, and two files
         // that are no set: a_l.jpg/a_r.jpg red/blue, b.mpo yellow/cyan with parallax 150/100,
-        // c.jps magenta/lime, x_l.jpg with no partner and notes.txt.
+        // c.jps magenta/lime, x_l.jpg with no partner and notes.txt; its folder lone holds no set,
+        // only another x_l.jpg.
         public static string folder()
         {
             string dir = Path.Combine(Path.GetTempPath(), "sbs3d-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
+            Directory.CreateDirectory(Path.Combine(dir, "lone"));
+            File.WriteAllBytes(Path.Combine(dir, "lone", "x_l.jpg"), jpeg(Color.White, 200, 100));
             File.WriteAllBytes(Path.Combine(dir, "a_l.jpg"), jpeg(Color.Red, 200, 100));
             File.WriteAllBytes(Path.Combine(dir, "a_r.jpg"), jpeg(Color.Blue, 200, 100));
             File.WriteAllBytes(Path.Combine(dir, "b.mpo"), mpo(jpeg(Color.Yellow, 200, 100), with_maker_note(jpeg(Color.Cyan, 200, 100))));
@@ -178,12 +180,12 @@ namespace SideBySide3D.Tests
             }
         }
 
-        // Two JPEGs, the second at an offset that is a multiple of 4.
+        // Two JPEGs, the second at an offset that is not a multiple of 4.
         public static byte[] mpo(byte[] first, byte[] second)
         {
             var m = new MemoryStream();
             m.Write(first, 0, first.Length);
-            m.SetLength((m.Length + 3) / 4 * 4);
+            m.SetLength((m.Length + 3) / 4 * 4 + 1);
             m.Position = m.Length;
             m.Write(second, 0, second.Length);
             return m.ToArray();

@@ -95,10 +95,19 @@ namespace SideBySide3D.Tests
         [Fact]
         public void paging_keys_step_through_sorted_sets_and_wrap()
         {
-            Form1 f = loaded(Path.Combine(folder(), "a_l.jpg"));
+            string dir = folder();
+            Form1 f = loaded(Path.Combine(dir, "a_l.jpg"));
             var steps = new[] { Keys.PageUp, Keys.PageDown, Keys.End, Keys.Home, Keys.PageDown };
             var seen = steps.Select(k => { raise(f, "OnKeyDown", new KeyEventArgs(k)); return state(f); });
             Assert.Equal(new[] { "Magenta|Lime|True", "Red|Blue|True", "Magenta|Lime|True", "Red|Blue|True", "Yellow|Cyan|True" }, seen.ToArray());
+            // stepping goes on from a set opened by hand
+            drop(box(f, "pictureBox_l"), Path.Combine(dir, "c.jps"));
+            raise(f, "OnKeyDown", new KeyEventArgs(Keys.PageDown));
+            Assert.Equal("Red|Blue|True", state(f));
+            // a folder with no set: the keys step nowhere
+            Form1 g = loaded(Path.Combine(dir, "lone", "x_l.jpg"));
+            foreach (Keys k in steps) { raise(g, "OnKeyDown", new KeyEventArgs(k)); }
+            Assert.Equal("White|none|False", state(g));
         }
 
         [Fact]
