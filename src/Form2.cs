@@ -111,9 +111,9 @@ private bool own_images;
 					e.Handled = true;
 					flipped = !flipped;
 					// Swapping only the Left positions keeps each image in its own box.
-					int tmp2 = pictureBox2_l.Left;
+					int tmp_left = pictureBox2_l.Left;
 					pictureBox2_l.Left = pictureBox2_r.Left;
-					pictureBox2_r.Left = tmp2;
+					pictureBox2_r.Left = tmp_left;
 					break;
 
 				case 'X' when directory.Count > 0:
@@ -133,43 +133,43 @@ private bool own_images;
 
 		private void display(string infile_l) {
 			use_parallax = false;
-			Image inimage_l;
-			Image inimage_r;
-			Image image_mpo;
+			Image inimage;
+			Image image_l;
+			Image image_r;
 			string ext = Path.GetExtension(infile_l);
 			if (ext.Equals(".mpo", StringComparison.CurrentCultureIgnoreCase)) {
 				byte[] bytes = File.ReadAllBytes(infile_l);
 				MemoryStream tmp_stream = new MemoryStream(bytes);
-				inimage_l = Image.FromStream(tmp_stream);
+				inimage = Image.FromStream(tmp_stream);
 				// Copying into a Bitmap lets the decoded image and its stream be released while
 				// the copy stays usable.
-				inimage_r = new Bitmap(inimage_l);
-				inimage_l.Dispose();
-				int tl;
+				image_l = new Bitmap(inimage);
+				inimage.Dispose();
+				int index;
 				// Scanning starts at 4 so the first image's own start marker at offset 0 is not
 				// matched.
-				for (tl = 4; tl < bytes.Length - 4; tl++)
+				for (index = 4; index < bytes.Length - 4; index++)
 				{
-					if (bytes[tl] == 0xff && bytes[tl + 1] == 0xD8 && bytes[tl + 2] == 0xff && bytes[tl + 3] == 0xE1)
+					if (bytes[index] == 0xff && bytes[index + 1] == 0xD8 && bytes[index + 2] == 0xff && bytes[index + 3] == 0xE1)
 					{
 						break;
 					}
 				}
-				// If no marker matched, tl ends near the end and these few bytes fail to decode,
+				// If no marker matched, index ends near the end and these few bytes fail to decode,
 				// which lands in the catch below.
-				byte[] second_jpg = new byte[bytes.Length - tl];
-				int ti = 0;
-				for (; tl < bytes.Length; tl++)
+				byte[] second_jpg = new byte[bytes.Length - index];
+				int j = 0;
+				for (; index < bytes.Length; index++)
 				{
-					second_jpg[ti] = bytes[tl];
-					ti++;
+					second_jpg[j] = bytes[index];
+					j++;
 				}
 				MemoryStream tmp_stream2 = new MemoryStream(second_jpg);
 				try {
-					inimage_l = Image.FromStream(tmp_stream2);
-					image_mpo = new Bitmap(inimage_l);
-					get_exif_parallax(inimage_l.PropertyItems);
-					inimage_l.Dispose();
+					inimage = Image.FromStream(tmp_stream2);
+					image_r = new Bitmap(inimage);
+					get_exif_parallax(inimage.PropertyItems);
+					inimage.Dispose();
 					tmp_stream.Dispose();
 				}
 				catch (System.ArgumentException) {
@@ -180,43 +180,41 @@ private bool own_images;
 			}
 			else if (ext.Equals(".jps", StringComparison.CurrentCultureIgnoreCase) || ext.Equals(".pns", StringComparison.CurrentCultureIgnoreCase))
 			{
-				inimage_l = Image.FromFile(infile_l);
-				inimage_r = new Bitmap(inimage_l.Width / 2, inimage_l.Height);
-				image_mpo = new Bitmap(inimage_l.Width / 2, inimage_l.Height);
-				Graphics tmp_g1 = Graphics.FromImage(inimage_r);
-				Graphics tmp_g2 = Graphics.FromImage(image_mpo);
+				inimage = Image.FromFile(infile_l);
+				image_l = new Bitmap(inimage.Width / 2, inimage.Height);
+				image_r = new Bitmap(inimage.Width / 2, inimage.Height);
+				Graphics graph_l = Graphics.FromImage(image_l);
+				Graphics graph_r = Graphics.FromImage(image_r);
 
-				tmp_g1.DrawImage(inimage_l, 0, 0, inimage_l.Width, inimage_l.Height);
+				graph_l.DrawImage(inimage, 0, 0, inimage.Width, inimage.Height);
 				// Drawing at minus half the width leaves only the right half of the source in this
-				// bitmap; the left half went into inimage_r.
-				tmp_g2.DrawImage(inimage_l, -inimage_l.Width/2, 0, inimage_l.Width, inimage_l.Height);
-				tmp_g1.Dispose();
-				tmp_g2.Dispose();
-				inimage_l.Dispose();
+				// bitmap; the left half went into image_l.
+				graph_r.DrawImage(inimage, -inimage.Width/2, 0, inimage.Width, inimage.Height);
+				graph_l.Dispose();
+				graph_r.Dispose();
+				inimage.Dispose();
 				
 			}
 			else {
 
-				inimage_l = Image.FromFile(infile_l);
-				inimage_r = new Bitmap(inimage_l);
-				string fn = Path.GetFileNameWithoutExtension(infile_l);
+				inimage = Image.FromFile(infile_l);
+				image_l = new Bitmap(inimage);
 				// The last "l." before the extension marks the left file; it is swapped for R or r
 				// in matching case, so "photoL.jpg" pairs with "photoR.jpg".
 				int li = infile_l.LastIndexOf("l.", StringComparison.CurrentCultureIgnoreCase);
-				string recomp = infile_l.Substring(0, li);
+				string infile_r = infile_l.Substring(0, li);
 				if (infile_l.Substring(li, 1) == "L") {
-					recomp += "R";
+					infile_r += "R";
 				}
 				else {
-					recomp += "r";
+					infile_r += "r";
 				}
-				recomp += infile_l.Substring(li + 1);
+				infile_r += infile_l.Substring(li + 1);
 
-				string infile_r = recomp;
-				inimage_l.Dispose();
-				inimage_l = Image.FromFile(infile_r);
-				image_mpo = new Bitmap(inimage_l);
-				inimage_l.Dispose();
+				inimage.Dispose();
+				inimage = Image.FromFile(infile_r);
+				image_r = new Bitmap(inimage);
+				inimage.Dispose();
 			}
 
 			// What an earlier display made is released once the new images are shown; the first
@@ -247,89 +245,89 @@ private bool own_images;
 				if (use_parallax)
 				{
 					// Both images lose the same number of columns. With parallax 0.015 and width
-					// 4000, px is -60 and the output is 3940 wide; a positive value crops the
+					// 4000, px_l is -60 and the output is 3940 wide; a positive value crops the
 					// right box's image on its left edge, a negative one crops the left box's
 					// image.
-					int px = -Math.Abs((int) (parallax * inimage_r.Width));
-					int px2 = -Math.Abs((int)(parallax * image_mpo.Width));
-					int width = inimage_r.Width + px;
-					int width2 = image_mpo.Width + px2;
-					Image outimage_r = new Bitmap(width, inimage_r.Height);
-					Image outimage_l = new Bitmap(width2, image_mpo.Height);
-					Graphics outgraph_r = Graphics.FromImage(outimage_r);
+					int px_l = -Math.Abs((int) (parallax * image_l.Width));
+					int px_r = -Math.Abs((int)(parallax * image_r.Width));
+					int width_l = image_l.Width + px_l;
+					int width_r = image_r.Width + px_r;
+					Image outimage_l = new Bitmap(width_l, image_l.Height);
+					Image outimage_r = new Bitmap(width_r, image_r.Height);
 					Graphics outgraph_l = Graphics.FromImage(outimage_l);
+					Graphics outgraph_r = Graphics.FromImage(outimage_r);
 					if (parallax >= 0.0) {
-						outgraph_r.DrawImage(inimage_r, px, 0, inimage_r.Width, inimage_r.Height);
-						outgraph_l.DrawImage(image_mpo, 0, 0, image_mpo.Width, image_mpo.Height);
+						outgraph_l.DrawImage(image_l, px_l, 0, image_l.Width, image_l.Height);
+						outgraph_r.DrawImage(image_r, 0, 0, image_r.Width, image_r.Height);
 					}
 					else
 					{
-						outgraph_r.DrawImage(inimage_r, 0, 0, inimage_r.Width, inimage_r.Height);
-						outgraph_l.DrawImage(image_mpo, px2, 0, image_mpo.Width, image_mpo.Height);
+						outgraph_l.DrawImage(image_l, 0, 0, image_l.Width, image_l.Height);
+						outgraph_r.DrawImage(image_r, px_r, 0, image_r.Width, image_r.Height);
 					}
-					outgraph_r.Dispose();
 					outgraph_l.Dispose();
-					inimage_r.Dispose();
-					image_mpo.Dispose();
+					outgraph_r.Dispose();
+					image_l.Dispose();
+					image_r.Dispose();
 
-					pictureBox2_r.Image = outimage_r;
-					pictureBox2_l.Image = outimage_l;
+					pictureBox2_r.Image = outimage_l;
+					pictureBox2_l.Image = outimage_r;
 				}
 				else {
 
-					pictureBox2_r.Image = inimage_r;
-					pictureBox2_l.Image = image_mpo;
+					pictureBox2_r.Image = image_l;
+					pictureBox2_l.Image = image_r;
 				}
 			}
 			else {
 				if (use_parallax)
 				{
-					int px = -Math.Abs((int)(parallax * inimage_r.Width));
-					int px2 = -Math.Abs((int)(parallax * image_mpo.Width));
-					int width = inimage_r.Width + px;
-					int width2 = image_mpo.Width + px2;
+					int px_l = -Math.Abs((int)(parallax * image_l.Width));
+					int px_r = -Math.Abs((int)(parallax * image_r.Width));
+					int width_l = image_l.Width + px_l;
+					int width_r = image_r.Width + px_r;
 					// Output keeps the source width but doubles the height, so 1920x1080 becomes
 					// 1920x2160 before Zoom fits it into its half.
-					Image outimage_r = new Bitmap(width, 2 * inimage_r.Height);
-					Image outimage_l = new Bitmap(width2, 2 * image_mpo.Height);
-					Graphics outgraph_r = Graphics.FromImage(outimage_r);
+					Image outimage_l = new Bitmap(width_l, 2 * image_l.Height);
+					Image outimage_r = new Bitmap(width_r, 2 * image_r.Height);
 					Graphics outgraph_l = Graphics.FromImage(outimage_l);
-					outgraph_r.InterpolationMode = InterpolationMode.HighQualityBicubic;
+					Graphics outgraph_r = Graphics.FromImage(outimage_r);
 					outgraph_l.InterpolationMode = InterpolationMode.HighQualityBicubic;
+					outgraph_r.InterpolationMode = InterpolationMode.HighQualityBicubic;
 					if (parallax >= 0.0) {
-						outgraph_r.DrawImage(inimage_r, px, 0, inimage_r.Width, 2 * inimage_r.Height);
-						outgraph_l.DrawImage(image_mpo, 0, 0, image_mpo.Width, 2 * image_mpo.Height);
+						outgraph_l.DrawImage(image_l, px_l, 0, image_l.Width, 2 * image_l.Height);
+						outgraph_r.DrawImage(image_r, 0, 0, image_r.Width, 2 * image_r.Height);
 					}
 					else
 					{
-						outgraph_r.DrawImage(inimage_r, 0, 0, inimage_r.Width, 2 * inimage_r.Height);
-						outgraph_l.DrawImage(image_mpo, px2, 0, image_mpo.Width, 2 * image_mpo.Height);
+						outgraph_l.DrawImage(image_l, 0, 0, image_l.Width, 2 * image_l.Height);
+						outgraph_r.DrawImage(image_r, px_r, 0, image_r.Width, 2 * image_r.Height);
 					}
-					outgraph_r.Dispose();
 					outgraph_l.Dispose();
-					inimage_r.Dispose();
-					image_mpo.Dispose();
+					outgraph_r.Dispose();
+					image_l.Dispose();
+					image_r.Dispose();
 
-					pictureBox2_l.Image = outimage_r;
-					pictureBox2_r.Image = outimage_l;
+					pictureBox2_l.Image = outimage_l;
+					pictureBox2_r.Image = outimage_r;
 				}
 				else
 				{
-					Image outimage_r = new Bitmap(inimage_r.Width, 2 * inimage_r.Height);
-					Image outimage_l = new Bitmap(image_mpo.Width, 2 * image_mpo.Height);
-					Graphics outgraph_r = Graphics.FromImage(outimage_r);
+					Image outimage_l = new Bitmap(image_l.Width, 2 * image_l.Height);
+					Image outimage_r = new Bitmap(image_r.Width, 2 * image_r.Height);
 					Graphics outgraph_l = Graphics.FromImage(outimage_l);
-					outgraph_r.InterpolationMode = InterpolationMode.HighQualityBicubic;
+					Graphics outgraph_r = Graphics.FromImage(outimage_r);
 					outgraph_l.InterpolationMode = InterpolationMode.HighQualityBicubic;
-					outgraph_r.DrawImage(inimage_r, 0, 0, inimage_r.Width, 2 * inimage_r.Height);
-					outgraph_l.DrawImage(image_mpo, 0, 0, image_mpo.Width, 2 * image_mpo.Height);
-					outgraph_r.Dispose();
+					outgraph_r.InterpolationMode = InterpolationMode.HighQualityBicubic;
+					outgraph_l.DrawImage(image_l, 0, 0, image_l.Width, 2 * image_l.Height);
+					outgraph_r.DrawImage(image_r, 0, 0, image_r.Width, 2 * image_r.Height);
 					outgraph_l.Dispose();
-					inimage_r.Dispose();
-					image_mpo.Dispose();
+					outgraph_r.Dispose();
+					image_l.Dispose();
+					image_r.Dispose();
 
-					pictureBox2_l.Image = outimage_r;
-					pictureBox2_r.Image = outimage_l;
+					pictureBox2_l.Image = outimage_l;
+					pictureBox2_r.Image = outimage_r;
 				}
 			}
 			if (shown_l != null) {
