@@ -289,26 +289,26 @@ namespace SideBySide3D
                     while (number != 0)
                     {
                         UInt16 tag = BitConverter.ToUInt16(property.Value, index);
-                        Int16 type2 = BitConverter.ToInt16(property.Value, index + 2);
+                        Int16 type = BitConverter.ToInt16(property.Value, index + 2);
                         Int32 count = BitConverter.ToInt32(property.Value, index + 4);
 
                         // Type 10 is a signed rational (two Int32s); the value does not fit in the
                         // entry, so bytes 8..11 give its offset within the maker note.
-                        if (tag == 45585 && type2 == 10 && count == 1)
+                        if (tag == 45585 && type == 10 && count == 1)
                         {
                             offset = BitConverter.ToInt32(property.Value, index + 8);
-                            Int32 param1 = BitConverter.ToInt32(property.Value, offset);
-                            Int32 param2 = BitConverter.ToInt32(property.Value, offset + 4);
+                            Int32 numerator = BitConverter.ToInt32(property.Value, offset);
+                            Int32 denominator = BitConverter.ToInt32(property.Value, offset + 4);
                             // A zero numerator means no shift, so the correction is switched off
                             // instead of cropping zero pixels.
-                            if (param1 == 0)
+                            if (numerator == 0)
                             {
                                 use_parallax = false;
                                 return;
                             }
                             // Numerator over denominator is a percentage; dividing by 100 gives a
                             // fraction of the width. Example: 150/100 gives 1.5%, stored as 0.015.
-                            parallax = (int)param1 / (double)param2 / 100.0;
+                            parallax = numerator / (double)denominator / 100.0;
                             use_parallax = true;
                             return;
                         }

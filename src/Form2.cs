@@ -336,35 +336,35 @@ private bool own_images;
 			}
 		}
 
-		private void get_exif_parallax(PropertyItem[] tmp) {
-			foreach (PropertyItem t in tmp) {
+		private void get_exif_parallax(PropertyItem[] propertyItems) {
+			foreach (PropertyItem property in propertyItems) {
 					// Only a 512-byte tag of type 7 whose first 8 bytes match the constant below
 					// is parsed; any other tag is skipped, and a mismatch turns parallax off.
-					if (t.Id == 37500 && t.Len == 512 && t.Type == 7) {
-						if (BitConverter.ToInt64(t.Value, 0) != 5569907405376607558) {
+					if (property.Id == 37500 && property.Len == 512 && property.Type == 7) {
+						if (BitConverter.ToInt64(property.Value, 0) != 5569907405376607558) {
 							use_parallax = false;
 							return;
 						}
 						// All offsets read from this tag count from the start of its Value array,
 						// not from the file.
-						int ptr = BitConverter.ToInt32(t.Value, 8);
-						short maker_count = BitConverter.ToInt16(t.Value, ptr);
+						int ptr = BitConverter.ToInt32(property.Value, 8);
+						short maker_count = BitConverter.ToInt16(property.Value, ptr);
 						ptr += 2;
 						// Entries are 12 bytes each: tag, type, count, and a 4-byte offset to the
 						// value.
 						while (maker_count != 0) {
-							UInt16 id = BitConverter.ToUInt16(t.Value, ptr);
-							short sub_count = BitConverter.ToInt16(t.Value, ptr + 2);
-							int sub_count_1 = BitConverter.ToInt32(t.Value, ptr + 4);
+							UInt16 id = BitConverter.ToUInt16(property.Value, ptr);
+							short type = BitConverter.ToInt16(property.Value, ptr + 2);
+							int count = BitConverter.ToInt32(property.Value, ptr + 4);
 							// Type 10 with count 1 is a single signed rational, read as two ints
 							// at val_ptr.
-							if (id == 0xb211 && sub_count == 10 && sub_count_1 == 1) {
-								int val_ptr = BitConverter.ToInt32(t.Value, ptr + 8);
-								int val = BitConverter.ToInt32(t.Value, val_ptr);
-								int dom = BitConverter.ToInt32(t.Value, val_ptr + 4);
+							if (id == 0xb211 && type == 10 && count == 1) {
+								int val_ptr = BitConverter.ToInt32(property.Value, ptr + 8);
+								int numerator = BitConverter.ToInt32(property.Value, val_ptr);
+								int denominator = BitConverter.ToInt32(property.Value, val_ptr + 4);
 								// The stored number is a percentage, so this yields a fraction of
 								// image width; 150/100 gives 0.015.
-								parallax = (double) val/dom/100.0;
+								parallax = (double) numerator/denominator/100.0;
 								use_parallax = true;
 								return;
 							}
