@@ -85,8 +85,8 @@ namespace SideBySide3D
                 int index;
 
                 byte[] bytes = System.IO.File.ReadAllBytes(infile_l);
-                MemoryStream tmp0 = new System.IO.MemoryStream(bytes);
-                Image tmpImage = Image.FromStream(tmp0);
+                MemoryStream tmpStream = new System.IO.MemoryStream(bytes);
+                Image tmpImage = Image.FromStream(tmpStream);
                 myImage_l = new Bitmap(tmpImage);
                 tmpImage.Dispose();
                 pictureBox_l.Image = myImage_l;
@@ -117,9 +117,9 @@ namespace SideBySide3D
                     // the top, so a file without the tag shows no correction.
                     get_exif_parallax(tmpImage.PropertyItems);
                     tmpImage.Dispose();
-                    // tmp0 must stay open until here because GDI+ reads lazily from the stream
+                    // tmpStream must stay open until here because GDI+ reads lazily from the stream
                     // behind an Image made with FromStream.
-                    tmp0.Dispose();
+                    tmpStream.Dispose();
                     infile_r = "";
                     pictureBox_r.Image = myImage_r;
                 }
@@ -378,8 +378,8 @@ namespace SideBySide3D
                 {
                     // Both offsets are negative crop widths in pixels. Example: parallax 0.015 on
                     // a 4000-pixel image gives l_x = -60 and width_l = 3940.
-                    int l_x = -Math.Abs((int)((double)(parallax) * myImage_l.Width));
-                    int r_x = -Math.Abs((int)((double)(parallax) * myImage_r.Width));
+                    int l_x = -Math.Abs((int)(parallax * myImage_l.Width));
+                    int r_x = -Math.Abs((int)(parallax * myImage_r.Width));
                     int width_l = myImage_l.Width + l_x;
                     int width_r = myImage_r.Width + r_x;
                     // Double height squeezes each view to a 1:2 aspect, which a side-by-side 3D
@@ -543,8 +543,8 @@ namespace SideBySide3D
             {
                 if (use_parallax)
                 {
-                    int l_x = -Math.Abs((int)((double)(parallax) * myImage_l.Width));
-                    int r_x = -Math.Abs((int)((double)(parallax) * myImage_r.Width));
+                    int l_x = -Math.Abs((int)(parallax * myImage_l.Width));
+                    int r_x = -Math.Abs((int)(parallax * myImage_r.Width));
                     int width_l = myImage_l.Width + l_x;
                     int width_r = myImage_r.Width + r_x;
                     Bitmap bitmap_l = new Bitmap(width_l, myImage_l.Height);
