@@ -23,7 +23,11 @@ namespace SideBySide3D.Tests
         {
             if (Environment.GetEnvironmentVariable(child_mode) == null)
             {
-                return Xunit.Runner.InProc.SystemConsole.ConsoleRunner.Run(args).GetAwaiter().GetResult();
+                // Not ConsoleRunner.Run: the watcher it leaves running after the tests can crash Mono's exit.
+                using (var runner = new Xunit.Runner.InProc.SystemConsole.ConsoleRunner(args))
+                {
+                    return runner.EntryPoint().GetAwaiter().GetResult();
+                }
             }
             Application.Idle += report;
             typeof(Form1).Assembly.EntryPoint.Invoke(null, new object[0]);
